@@ -49,13 +49,14 @@ namespace AppServerBridge.Tests
         }
 
         [Fact]
-        public void ACallThatDoesNotReconnectFailsAndDisposeAbortsTheFaultedChannel()
+        public void ACallThatDoesNotReconnectWordsTheTimeoutAsTheCodeDoes()
         {
-            var com = server.LogIn("ana");
-            Restart();
-            var ex = Assert.Throws<COMException>(() => com.AS_GetProviderNames());
-            Assert.StartsWith("System.TimeoutException", ex.Message);
-            com.Dispose();
+            using (var com = server.LogIn("ana"))
+            {
+                Restart();
+                var ex = Assert.Throws<COMException>(() => com.AS_GetProviderNames());
+                Assert.StartsWith("System.TimeoutException", ex.Message);
+            }
         }
     }
 }
