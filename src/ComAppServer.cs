@@ -303,12 +303,17 @@ namespace AppServerBridge
 
         /// <summary>
         /// Replaces the channel every time it is called. The endpoint values are stored first so
-        /// later reconnects use the same ones.
+        /// later reconnects use the same ones. The old channel is aborted, not closed: on a
+        /// reconnect its session is already lost, and Close would throw there.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null)
+            {
+                ((IClientChannel)com).Abort();
+            }
             com = new KactusDiscovery.ServiceWrapper<AppServerBridge.ServiceReference.IAppServerService>(valueA, valueB).Channel;
         }
 
