@@ -274,14 +274,14 @@ namespace AppServerBridge
 
 
         /// <summary>
-        /// g_data_in, g_valueA and g_valueB are kept so InicializaServer can rebuild the channel
+        /// g_data_in, g_host and g_port are kept so InicializaServer can rebuild the channel
         /// and log in again without the caller.
         /// </summary>
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
 
         public ComAppServer()
         {
@@ -294,7 +294,7 @@ namespace AppServerBridge
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new COMException(g_Txterror);
@@ -306,15 +306,15 @@ namespace AppServerBridge
         /// later reconnects use the same ones. The old channel is aborted, not closed: on a
         /// reconnect its session is already lost, and Close would throw there.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
             if (com != null)
             {
                 ((IClientChannel)com).Abort();
             }
-            com = new KactusDiscovery.ServiceWrapper<AppServerBridge.ServiceReference.IAppServerService>(valueA, valueB).Channel;
+            com = new KactusDiscovery.ServiceWrapper<AppServerBridge.ServiceReference.IAppServerService>(host, port).Channel;
         }
 
         public void Dispose()

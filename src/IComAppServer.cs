@@ -11,7 +11,7 @@ namespace AppServerBridge
     [ComVisible(true)]
     public interface IComAppServer
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
         /// <summary>
         /// Must succeed before any call that may reconnect, since its input is the login that
         /// reconnects replay.

@@ -8,12 +8,12 @@ namespace KactusDiscovery
     /// </summary>
     public class ServiceWrapper<T>
     {
-        /// <param name="valueA">The server's host name.</param>
-        /// <param name="valueB">The server's TCP port.</param>
-        public ServiceWrapper(string valueA, string valueB)
+        /// <param name="host">The server's host name.</param>
+        /// <param name="port">The server's TCP port.</param>
+        public ServiceWrapper(string host, string port)
         {
             var factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
-                new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name));
+                new EndpointAddress("net.tcp://" + host + ":" + port + "/" + typeof(T).Name));
             Channel = factory.CreateChannel();
         }
 
