@@ -159,7 +159,7 @@ namespace AppServerBridge
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -184,7 +184,7 @@ namespace AppServerBridge
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -209,7 +209,7 @@ namespace AppServerBridge
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -234,7 +234,7 @@ namespace AppServerBridge
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -258,7 +258,7 @@ namespace AppServerBridge
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -270,7 +270,7 @@ namespace AppServerBridge
         /// Fixed inactivity text appended to the exception type name in the timeout and
         /// communication error paths.
         /// </summary>
-        private String Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+        private String InactivityMessage = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
 
         /// <summary>
@@ -399,11 +399,11 @@ namespace AppServerBridge
             }
             catch (CommunicationException cEx)
             {
-                throw new COMException(cEx.GetType().FullName + Message);
+                throw new COMException(cEx.GetType().FullName + InactivityMessage);
             }
             catch (TimeoutException tEx)
             {
-                throw new COMException(tEx.GetType().FullName + Message);
+                throw new COMException(tEx.GetType().FullName + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -423,11 +423,11 @@ namespace AppServerBridge
             }
             catch (CommunicationException cEx)
             {
-                throw new COMException(cEx.GetType().FullName + "  " + Message);
+                throw new COMException(cEx.GetType().FullName + "  " + InactivityMessage);
             }
             catch (TimeoutException tEx)
             {
-                throw new COMException(tEx.GetType().FullName + "  " + Message);
+                throw new COMException(tEx.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -447,11 +447,11 @@ namespace AppServerBridge
             }
             catch (CommunicationException cEx)
             {
-                throw new COMException(cEx.GetType().FullName + "  " + Message);
+                throw new COMException(cEx.GetType().FullName + "  " + InactivityMessage);
             }
             catch (TimeoutException tEx)
             {
-                throw new COMException(tEx.GetType().FullName + "  " + Message);
+                throw new COMException(tEx.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -476,11 +476,11 @@ namespace AppServerBridge
             }
             catch (CommunicationException cEx)
             {
-                throw new COMException(cEx.GetType().FullName + "  " + Message);
+                throw new COMException(cEx.GetType().FullName + "  " + InactivityMessage);
             }
             catch (TimeoutException tEx)
             {
-                throw new COMException(tEx.GetType().FullName + "  " + Message);
+                throw new COMException(tEx.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -504,11 +504,11 @@ namespace AppServerBridge
             }
             catch (CommunicationException cEx)
             {
-                throw new COMException(cEx.GetType().FullName + "  " + Message);
+                throw new COMException(cEx.GetType().FullName + "  " + InactivityMessage);
             }
             catch (TimeoutException tEx)
             {
-                throw new COMException(tEx.GetType().FullName + "  " + Message);
+                throw new COMException(tEx.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -529,11 +529,11 @@ namespace AppServerBridge
             }
             catch (CommunicationException cEx)
             {
-                throw new COMException(cEx.GetType().FullName + "  " + Message);
+                throw new COMException(cEx.GetType().FullName + "  " + InactivityMessage);
             }
             catch (TimeoutException tEx)
             {
-                throw new COMException(tEx.GetType().FullName + "  " + Message);
+                throw new COMException(tEx.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception ex)
             {
