@@ -1,6 +1,5 @@
 using System;
 using System.ServiceModel;
-using System.ServiceModel.Configuration;
 using System.Runtime.InteropServices;
 
 
@@ -493,10 +492,7 @@ namespace AppServerBridge
             try
             {
                 object[] dato_in = (object[])pDataIN;
-                int intRetorno;
-
-                intRetorno = this.com.GenerarRMT(dato_in);
-                return intRetorno;
+                return this.com.GenerarRMT(dato_in);
             }
             catch (FaultException exFx)
             {
