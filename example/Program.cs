@@ -1,4 +1,4 @@
-// Does what a COM client does: creates ComAppServer, connects, logs in, then calls each job once.
+// Does what a COM client does: creates ComAppServer, connects, logs in, then makes each call once.
 // Usage: Example.exe HOST PORT USER PASSWORD
 using System;
 using System.Runtime.InteropServices;

@@ -5,7 +5,8 @@ using Xunit;
 namespace AppServerBridge.Tests
 {
     /// <summary>
-    /// One test a job of the bridge, each through a ComAppServer connected to the stand-in server.
+    /// One test for each call or group of calls of the bridge, each through a ComAppServer
+    /// connected to the stand-in server.
     /// </summary>
     public class ComAppServerTests : IClassFixture<StandInServer>
     {
